@@ -6,9 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Drawing;
 using AlmeRel.Authentication;
-using AlmeRel.Crypt;
 using AlmeRel.Data;
-using AlmeRel.TELRARALanguage;
 
 namespace AlmeRel.AppLogin
 {

@@ -1,0 +1,7 @@
+using System;
+
+namespace AlmeRel.Authentication
+{
+	public class CanceledAuthenticationException : Exception
+	{ }
+}

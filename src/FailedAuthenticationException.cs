@@ -1,0 +1,10 @@
+using System;
+
+namespace AlmeRel.Authentication
+{
+	public class FailedAuthenticationException : Exception
+	{
+		public FailedAuthenticationException(string message) : base(message)
+		{ }
+	}
+}
