@@ -41,7 +41,7 @@ namespace AlmeRel.Authentication
 
 			if (!verified && FallbackEnabled &&
 				OnUserConfirmNeeded("Autenticazione non riuscita. Usare il PIN?"))
-				verified = Equals(account.Pin, getPlainData(OnFallbackAuthPlainDataNeeded));
+				verified = isPin(account, getPlainData(OnFallbackAuthPlainDataNeeded));
 
 			if (!verified)
 			{
@@ -49,6 +49,11 @@ namespace AlmeRel.Authentication
 				EventNotifier.logEvent("AlmeRel", "Accesso negato all'utente " + account.Id);
 			}
 			return new AuthResult(verified, account);
+		}
+
+		protected static bool isPin(Account account, object plainData)
+		{
+			return Equals(account.Pin, plainData);
 		}
 
 		// Null from a dialog means the user cancelled.

@@ -9,7 +9,7 @@ namespace AlmeRel.Authentication
 	{
 		protected override bool verify(Account account, object plainData)
 		{
-			return Equals(account.Pin, plainData);
+			return isPin(account, plainData);
 		}
 	}
 }
