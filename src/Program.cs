@@ -271,7 +271,7 @@ namespace AlmeRel.AppLogin
 				Program program = new Program();
 				program.authResponse(args[0]);
 			}
-			catch (System.Exception e)
+			catch (Exception e)
 			{
 				logger.LogError(e.Message);
 				logger.LogError(e.StackTrace);
