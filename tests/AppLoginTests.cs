@@ -37,7 +37,7 @@ namespace AlmeRel.AppLogin.Tests
 			// The logs of earlier runs in the build output stay behind.
 			foreach (string file in Directory.GetFiles(AppDir))
 				if (!file.EndsWith(".log"))
-						File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
+					File.Copy(file, Path.Combine(dir, Path.GetFileName(file)));
 			File.WriteAllText(Path.Combine(dir, "accounts.acl"), Accounts);
 			File.WriteAllBytes(Path.Combine(dir, "finger.raw"), Finger);
 			File.WriteAllBytes(Path.Combine(dir, "blank.raw"), new byte[Finger.Length]);
